@@ -118,7 +118,8 @@ namespace DIE.Framework.ApplicationModell.Help
             int result;
             if (!_pathToImageIndex.TryGetValue(NormalizedPath(path), out result))
             {
-                Bitmap bm = new Bitmap(path);
+                // Opened through File, which also takes the installed docs' backslash paths.
+                Bitmap bm = new Bitmap(File.OpenRead(path));
                 result = _imageList1.Images.Add(bm, Color.Teal);
                 _pathToImageIndex[NormalizedPath(path)] = result;
             }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -20,7 +21,7 @@ namespace Tests
 
         /// <summary>
         /// Runs AutoUpdate.exe against a counter service of this test's own and returns the
-        /// decoded paths of the requests that arrived.
+        /// raw addresses of the requests that arrived.
         /// </summary>
         private static List<string> Hits(Dictionary<string, string> environment, params string[] args)
         {
@@ -37,7 +38,7 @@ namespace Tests
                     {
                         HttpListenerContext context = listener.GetContext();
                         lock (hits)
-                            hits.Add(Uri.UnescapeDataString(context.Request.Url.AbsolutePath));
+                            hits.Add(context.Request.RawUrl);
                         context.Response.Close();
                     }
                 }
@@ -56,10 +57,11 @@ namespace Tests
         [Fact]
         public void CountsOneUseWithTheWordsAndTheOsVersion()
         {
-            List<string> hits = Hits(new Dictionary<string, string>(), "Report", "a&b", "c");
+            List<string> hits = Hits(new Dictionary<string, string>(), "Report", "a&b", "c/d?e#f");
 
-            Assert.Equal("/api/telemetry/counter/" + Programs.PathOf("AutoUpdate.exe") + "/Report a_b c/" + Environment.OSVersion,
-                Assert.Single(hits));
+            // The program path and the words stay one path segment each, whatever they hold.
+            Assert.Equal(new[] { "", "api", "telemetry", "counter", Programs.PathOf("AutoUpdate.exe"), "Report a_b c/d?e#f", Environment.OSVersion.ToString() },
+                Assert.Single(hits).Split('/').Select(Uri.UnescapeDataString));
         }
 
         [Fact]

@@ -7,7 +7,8 @@ namespace AutoUpdate
     /// <summary>
     /// Provides help functions to log the actions of user through HTTP requests.
     /// The HTTP request will not interfere with document creation. If any exceptions occurred, the HTTP request will be ignored so that the documents can still be created.
-    /// The url is <SERVICE>/api/telemetry/counter/<DOCUMENTTYPE>/<LICENSEINFOSTRING>/<OSVERSION>, where <SERVICE> is the
+    /// The url is <SERVICE>/api/telemetry/counter/<DOCUMENTTYPE>/<LICENSEINFOSTRING>/<OSVERSION>, with document type and
+    /// license info escaped as one path segment each, where <SERVICE> is the
     /// environment variable TelemetryServiceUrl (scheme, host, port) or, when it is not set, https://services.telemetry.example
     /// </summary>
     public static class HttpLoggingServices
@@ -27,7 +28,7 @@ namespace AutoUpdate
             {
                 // Create a new WebRequest instance and send the request
                 WebRequest request = WebRequest.Create(
-                    $"{Environment.GetEnvironmentVariable("TelemetryServiceUrl") ?? "https://services.telemetry.example"}/api/telemetry/counter/{documentType}/{licenseInfoString}/{Environment.OSVersion}");
+                    $"{Environment.GetEnvironmentVariable("TelemetryServiceUrl") ?? "https://services.telemetry.example"}/api/telemetry/counter/{Uri.EscapeDataString(documentType)}/{Uri.EscapeDataString(licenseInfoString)}/{Environment.OSVersion}");
                 // Closing the response releases the connection; the body is never read, only the
                 // GET matters.
                 request.GetResponse().Close();

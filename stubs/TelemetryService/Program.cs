@@ -21,7 +21,7 @@ namespace TelemetryService
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();
-                string path = Uri.UnescapeDataString(context.Request.Url.AbsolutePath);
+                string path = Uri.UnescapeDataString(context.Request.RawUrl);
                 if (context.Request.HttpMethod == "GET" && path.StartsWith(CounterPath))
                 {
                     count++;

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -49,6 +50,24 @@ namespace Tests
                 form.ShowSpecific(SampleDocs.Replace('/', '\\'), "homepage.xml", "gfx_apps\\timeserver", "timeserver.html");
 
                 Assert.Equal("TimeServer", Field<TreeView>(form, "_contentTree").SelectedNode.Text);
+            }
+        }
+
+        [Fact]
+        public void SyncSelectsTheNodeOfTheShownPage()
+        {
+            using (HelpViewerForm form = new HelpViewerForm())
+            {
+                // Like the installed docs path, the base holds a ".." segment; the browser's address does not.
+                string docs = Programs.PathOf("sample-docs/../sample-docs/");
+                form.ShowDefault(docs, "homepage.xml");
+                TreeView tree = Field<TreeView>(form, "_contentTree");
+                MethodInfo sync = typeof(HelpViewerForm).GetMethod("Sync", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+
+                sync.Invoke(form, new object[] { new Uri(Path.GetFullPath(docs)) + "gfx_apps/timeserver/timeserver.html#start" });
+                Assert.Equal("TimeServer", tree.SelectedNode.Text);
+                sync.Invoke(form, new object[] { "https://www.northwind.example/docs/" });
+                Assert.Equal("Northwind im Web", tree.SelectedNode.Text);
             }
         }
 

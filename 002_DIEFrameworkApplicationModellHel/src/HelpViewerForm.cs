@@ -60,11 +60,11 @@ namespace DIE.Framework.ApplicationModell.Help
             else
             {
                 string docsFolder = GetHelpSystemDir();
-                if(args.Length == 1 || (args.Length == 2 && args[1] == "TimeServer"))
+                if(args.Length == 2 && args[1] == "TimeServer")
                 {
                     // The page is gfx_apps\<name>\<name>.html, where name is the lowercased
                     // argument; "TimeServer" gives gfx_apps\timeserver\timeserver.html.
-                    String folder = args.Length == 1 ? args[0].ToLower() : args[1].ToLower();
+                    String folder = args[1].ToLower();
                     ShowSpecific(docsFolder, "homepage.xml", "gfx_apps\\" + folder, folder + ".html");
                 }
                 else
@@ -119,8 +119,10 @@ namespace DIE.Framework.ApplicationModell.Help
             if (!_pathToImageIndex.TryGetValue(NormalizedPath(path), out result))
             {
                 // Opened through File, which also takes the installed docs' backslash paths.
-                Bitmap bm = new Bitmap(File.OpenRead(path));
-                result = _imageList1.Images.Add(bm, Color.Teal);
+                // The image list keeps its own copy, so file and bitmap are released here.
+                using (Stream file = File.OpenRead(path))
+                using (Bitmap bm = new Bitmap(file))
+                    result = _imageList1.Images.Add(bm, Color.Teal);
                 _pathToImageIndex[NormalizedPath(path)] = result;
             }
 
@@ -593,9 +595,12 @@ namespace DIE.Framework.ApplicationModell.Help
 
         private void Sync(string url)
         {
-            string trunc = "file://" + _baseUrl;
+            // The browser reports the canonical address (no ".." segments); a page outside the
+            // base, such as a web page, keeps its full address, as the tree's http entries do.
+            string trunc = new Uri(_baseUrl).ToString();
             string rel = url;
-            rel = rel.Substring(trunc.Length + 1);
+            if (rel.StartsWith(trunc))
+                rel = rel.Substring(trunc.Length);
             int hashpos = rel.IndexOf('#');
             if (hashpos != -1)
                 rel = rel.Substring(0, hashpos);

@@ -12,11 +12,8 @@ namespace AutoUpdate
         {
             try
             {
-                const char amp = '&';
-                const char underscore = '_';
-
                 string[] cmdLine = Environment.GetCommandLineArgs();
-                string thisClass = cmdLine[0];
+                string programPath = cmdLine[0];
                 // With no arguments this index throws; the outer catch then skips logging
                 // entirely.
                 string args = cmdLine[1];
@@ -27,12 +24,12 @@ namespace AutoUpdate
                 }
                 // Replacing '&' keeps it from reading as a query separator in the URL, e.g. "a&b"
                 // becomes "a_b".
-                args = args.Replace(amp, underscore);
+                args = args.Replace('&', '_');
 
                 // Only the exact uppercase "C:\" prefix text is removed, wherever it appears in
                 // the path.
-                thisClass = thisClass.Replace(@"C:\", string.Empty);
-                HttpLoggingServices.LogDocumentCreated(thisClass, args);
+                programPath = programPath.Replace(@"C:\", string.Empty);
+                HttpLoggingServices.LogDocumentCreated(programPath, args);
             }
 
             catch (Exception)

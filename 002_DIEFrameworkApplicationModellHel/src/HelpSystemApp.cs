@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using DIE.Framework.ApplicationModell.Help;
 using System.Net.NetworkInformation;
 using System.Diagnostics;
 

@@ -36,11 +36,11 @@ namespace DIE.Framework.ApplicationModell.Help
         {
             InitializeComponent();
 
-            _browser.Navigated += AxWebBrowser1Navigated;
+            _browser.Navigated += OnNavigated;
             Application.Idle += ApplicationIdle;
 
-            _toolStripButton6.Visible = false;
-            _toolStripComboBox1.Visible = false;
+            _reloadXmlButton.Visible = false;
+            _sourceComboBox.Visible = false;
         }
 
         protected override void OnLoad(EventArgs e)
@@ -99,7 +99,7 @@ namespace DIE.Framework.ApplicationModell.Help
             _forwardButton.Enabled = _browser.CanGoForward;
         }
 
-        void AxWebBrowser1Navigated(object sender, WebBrowserNavigatedEventArgs e)
+        void OnNavigated(object sender, WebBrowserNavigatedEventArgs e)
         {
             _statusBar.Items[0].Text = e.Url.ToString();
         }
@@ -271,8 +271,8 @@ namespace DIE.Framework.ApplicationModell.Help
             this._toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
             this._toolStripLabel1 = new System.Windows.Forms.ToolStripLabel();
             this._searchTextBox = new System.Windows.Forms.ToolStripTextBox();
-            this._toolStripButton6 = new System.Windows.Forms.ToolStripButton();
-            this._toolStripComboBox1 = new System.Windows.Forms.ToolStripComboBox();
+            this._reloadXmlButton = new System.Windows.Forms.ToolStripButton();
+            this._sourceComboBox = new System.Windows.Forms.ToolStripComboBox();
             this._verticalSplitContainer = new System.Windows.Forms.SplitContainer();
             this._horizontalSplitContainer = new System.Windows.Forms.SplitContainer();
             this._browserPanel = new System.Windows.Forms.Panel();
@@ -371,8 +371,8 @@ namespace DIE.Framework.ApplicationModell.Help
             this._toolStripSeparator3,
             this._toolStripLabel1,
             this._searchTextBox,
-            this._toolStripButton6,
-            this._toolStripComboBox1});
+            this._reloadXmlButton,
+            this._sourceComboBox});
             this._toolBar.Location = new System.Drawing.Point(0, 0);
             this._toolBar.Name = "_toolBar";
             this._toolBar.Size = new System.Drawing.Size(734, 25);
@@ -388,7 +388,7 @@ namespace DIE.Framework.ApplicationModell.Help
             this._backButton.Size = new System.Drawing.Size(23, 22);
             this._backButton.Text = "Zurück";
             this._backButton.ToolTipText = "Zurück zur vorigen Seite";
-            this._backButton.Click += new System.EventHandler(this.toolStripButton1_Click);
+            this._backButton.Click += new System.EventHandler(this.OnBackButtonClick);
             // 
             // _forwardButton
             // 
@@ -399,7 +399,7 @@ namespace DIE.Framework.ApplicationModell.Help
             this._forwardButton.Size = new System.Drawing.Size(23, 22);
             this._forwardButton.Text = "Vorwärts";
             this._forwardButton.ToolTipText = "Vorwärts zur letzten Seite";
-            this._forwardButton.Click += new System.EventHandler(this.toolStripButton2_Click);
+            this._forwardButton.Click += new System.EventHandler(this.OnForwardButtonClick);
             // 
             // _homeButton
             // 
@@ -410,7 +410,7 @@ namespace DIE.Framework.ApplicationModell.Help
             this._homeButton.Size = new System.Drawing.Size(23, 22);
             this._homeButton.Text = "Startseite";
             this._homeButton.ToolTipText = "Startseite der Dokumentation";
-            this._homeButton.Click += new System.EventHandler(this.toolStripButton3_Click);
+            this._homeButton.Click += new System.EventHandler(this.OnHomeButtonClick);
             // 
             // _toolStripSeparator2
             // 
@@ -426,7 +426,7 @@ namespace DIE.Framework.ApplicationModell.Help
             this._syncButton.Size = new System.Drawing.Size(23, 22);
             this._syncButton.Text = "Synchronisieren";
             this._syncButton.ToolTipText = "Synchronisiert Inhaltsverzeichnis und Text";
-            this._syncButton.Click += new System.EventHandler(this.toolStripButton5_Click);
+            this._syncButton.Click += new System.EventHandler(this.OnSyncButtonClick);
             // 
             // _toolStripSeparator3
             // 
@@ -445,25 +445,25 @@ namespace DIE.Framework.ApplicationModell.Help
             this._searchTextBox.Size = new System.Drawing.Size(100, 25);
             this._searchTextBox.KeyUp += new System.Windows.Forms.KeyEventHandler(this.OnSearchBoxKeyUp);
             // 
-            // _toolStripButton6
+            // _reloadXmlButton
             // 
-            this._toolStripButton6.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this._toolStripButton6.Image = ((System.Drawing.Image)(resources.GetObject("_toolStripButton6.Image")));
-            this._toolStripButton6.ImageTransparentColor = System.Drawing.Color.Magenta;
-            this._toolStripButton6.Name = "_toolStripButton6";
-            this._toolStripButton6.Size = new System.Drawing.Size(117, 22);
-            this._toolStripButton6.Text = "DEBUG: Reload XML";
-            this._toolStripButton6.Click += new System.EventHandler(this.toolStripButton6_Click);
+            this._reloadXmlButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this._reloadXmlButton.Image = ((System.Drawing.Image)(resources.GetObject("_reloadXmlButton.Image")));
+            this._reloadXmlButton.ImageTransparentColor = System.Drawing.Color.Magenta;
+            this._reloadXmlButton.Name = "_reloadXmlButton";
+            this._reloadXmlButton.Size = new System.Drawing.Size(117, 22);
+            this._reloadXmlButton.Text = "DEBUG: Reload XML";
+            this._reloadXmlButton.Click += new System.EventHandler(this.OnReloadXmlButtonClick);
             // 
-            // _toolStripComboBox1
+            // _sourceComboBox
             // 
-            this._toolStripComboBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this._toolStripComboBox1.Items.AddRange(new object[] {
+            this._sourceComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+            this._sourceComboBox.Items.AddRange(new object[] {
             "runtime\\docs",
             "runtime\\docs.test"});
-            this._toolStripComboBox1.Name = "_toolStripComboBox1";
-            this._toolStripComboBox1.Size = new System.Drawing.Size(121, 25);
-            this._toolStripComboBox1.SelectedIndexChanged += new System.EventHandler(this.OnSourceSelectedIndexChanged);
+            this._sourceComboBox.Name = "_sourceComboBox";
+            this._sourceComboBox.Size = new System.Drawing.Size(121, 25);
+            this._sourceComboBox.SelectedIndexChanged += new System.EventHandler(this.OnSourceSelectedIndexChanged);
             // 
             // _verticalSplitContainer
             // 
@@ -638,14 +638,14 @@ namespace DIE.Framework.ApplicationModell.Help
         private ToolStripButton _backButton;
         private ToolStripButton _forwardButton;
         private ToolStripButton _homeButton;
-        private ToolStripButton _toolStripButton6;
+        private ToolStripButton _reloadXmlButton;
         private ToolStripSeparator _toolStripSeparator2;
         private ToolStripButton _syncButton;
         private ToolStripSeparator _toolStripSeparator3;
         private ToolStripLabel _toolStripLabel1;
         private ToolStripTextBox _searchTextBox;
         private Panel _browserPanel;
-        private ToolStripComboBox _toolStripComboBox1;
+        private ToolStripComboBox _sourceComboBox;
 
 
         /// <summary>
@@ -685,28 +685,28 @@ namespace DIE.Framework.ApplicationModell.Help
             }
         }
 
-        private void toolStripButton1_Click(object sender, EventArgs e)
+        private void OnBackButtonClick(object sender, EventArgs e)
         {
             _browser.GoBack();
         }
 
-        private void toolStripButton2_Click(object sender, EventArgs e)
+        private void OnForwardButtonClick(object sender, EventArgs e)
         {
             _browser.GoForward();
         }
 
-        private void toolStripButton3_Click(object sender, EventArgs e)
+        private void OnHomeButtonClick(object sender, EventArgs e)
         {
             string url = _baseUrl + "homepage.html";
             _browser.Navigate(url);
         }
 
-        private void toolStripButton5_Click(object sender, EventArgs e)
+        private void OnSyncButtonClick(object sender, EventArgs e)
         {
             Sync();
         }
 
-        private void toolStripButton6_Click(object sender, EventArgs e)
+        private void OnReloadXmlButtonClick(object sender, EventArgs e)
         {
         }
 

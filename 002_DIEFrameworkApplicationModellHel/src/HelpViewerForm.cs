@@ -77,8 +77,7 @@ namespace DIE.Framework.ApplicationModell.Help
             FileInfo fi = new FileInfo(Application.ExecutablePath);
             // Points two levels above the executable's directory and ends in a backslash, because
             // names are appended directly.
-            string result = NormalizedPath(fi.Directory + @"\..\..\Northwind Engineering\Baustatik\runtime\docs\de\");
-            return result;
+            return NormalizedPath(fi.Directory + @"\..\..\Northwind Engineering\Baustatik\runtime\docs\de\");
         }
 
         protected override void OnClosing(CancelEventArgs e)
@@ -151,7 +150,7 @@ namespace DIE.Framework.ApplicationModell.Help
             }
 
             XmlNodeReader reader = new XmlNodeReader(doc);
-            System.Collections.Stack nodeStack = new System.Collections.Stack();
+            Stack nodeStack = new Stack();
             nodeStack.Push(root);
             while (reader.Read())
             {
@@ -175,9 +174,9 @@ namespace DIE.Framework.ApplicationModell.Help
 
                         if (imageUrl != null)
                         {
-                            String ip = _baseUrl + imageUrl;
-                            if (File.Exists(ip)){
-                                node.ImageIndex = node.SelectedImageIndex = GetImageIndexFor(ip);
+                            String imagePath = _baseUrl + imageUrl;
+                            if (File.Exists(imagePath)){
+                                node.ImageIndex = node.SelectedImageIndex = GetImageIndexFor(imagePath);
                             }
                         }
 
@@ -224,13 +223,13 @@ namespace DIE.Framework.ApplicationModell.Help
             if (url == null)
                 return;
 
-            String ul;
+            String fullUrl;
             // Remote URLs are used as written; all others are relative to _baseUrl.
             if (url.StartsWith("http"))
-                ul = url;
+                fullUrl = url;
             else
-                ul = _baseUrl + url;
-            _browser.Navigate(ul);
+                fullUrl = _baseUrl + url;
+            _browser.Navigate(fullUrl);
         }
 
         /// <summary>
@@ -655,7 +654,7 @@ namespace DIE.Framework.ApplicationModell.Help
         private void Search(string term)
         {
             _searchResults.Items.Clear();
-            string up = term.ToLower();
+            string lowerTerm = term.ToLower();
             foreach (string url in _knownUrls)
             {
                 string fileUrl = _baseUrl + url;
@@ -664,7 +663,7 @@ namespace DIE.Framework.ApplicationModell.Help
                     StreamReader sr = File.OpenText(fileUrl);
                     string content = sr.ReadToEnd().ToLower();
                     sr.Close();
-                    if (content.IndexOf(up) > -1)
+                    if (content.IndexOf(lowerTerm) > -1)
                     {
                         ListViewItem lvi = new ListViewItem(GetTitle(content));
                         // The Tag holds the absolute file path, which is navigated directly on
